@@ -201,11 +201,10 @@ namespace AlleVel
 			radalt = myship.GetHeightFromTerrain();
 			altitude = myship.altitude;
 			apoapsis = (long)myship.orbit.ApA;
-			// Integer division by 100 runs before Mathf.Round, so 123456 becomes 1234, then
-			// 123400.
-			apoapsis = (long)Mathf.Round(apoapsis / 100) * 100;
+			// Dividing by 100f keeps the fraction for Mathf.Round, so 123456 becomes 123500.
+			apoapsis = (long)Mathf.Round(apoapsis / 100f) * 100;
 			periapsis = (long)myship.orbit.PeA;
-			periapsis = (long)Mathf.Round(periapsis / 100) * 100;
+			periapsis = (long)Mathf.Round(periapsis / 100f) * 100;
 			GetCoordinates(myship);
 			// Position and visibility are written on every OnGUI call.
 			saveConfig();
