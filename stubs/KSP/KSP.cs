@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
-[AttributeUsage(AttributeTargets.Class)]
 public class KSPAddon: Attribute
 {
 	public enum Startup
@@ -15,12 +14,10 @@ public class KSPAddon: Attribute
 	}
 
 	public Startup startup;
-	public bool once;
 
 	public KSPAddon(Startup startup, bool once)
 	{
 		this.startup = startup;
-		this.once = once;
 	}
 }
 
