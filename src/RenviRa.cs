@@ -106,7 +106,7 @@ namespace AlleVel
 		/// </summary>
 		public void MakeDigit(string strValue, int panelLine)
 		{
-			var numLen = strValue.ToString().Length;
+			var numLen = strValue.Length;
 			// Values are right-aligned in nine 9-pixel cells, with blank cells padding the left.
 			// For example, "12.3456" has 7 characters, so 2 blanks come first and the digits start
 			// 18 px right of lcdXpos.
@@ -115,7 +115,7 @@ namespace AlleVel
 			{
 				GUI.DrawTexture(new Rect((lcdXpos + i * 9), (lcdYpos + panelLine * LineHeight), 9, 14), blankCharacter);
 			}
-			for (int i = 0; i < strValue.ToString().Length; i++)
+			for (int i = 0; i < strValue.Length; i++)
 			{
 				var strDigit = strValue.Substring(i, 1);
 				if (strDigit == "-")
