@@ -59,8 +59,6 @@ namespace AlleVel
 			// a comma would reach int.Parse.
 			strNorthing = latitude.ToString("0.0000", CultureInfo.InvariantCulture);
 			strEasting = longitude.ToString("0.0000", CultureInfo.InvariantCulture);
-			
-			return;
 		}
 
 		public void LoadIcons()
@@ -98,7 +96,6 @@ namespace AlleVel
 				path.LoadImageIntoTexture(tex);
 				lightImages[i] = tex;
 			}
-			return;
 		}
 
 		/// <summary>
