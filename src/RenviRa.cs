@@ -216,7 +216,7 @@ namespace AlleVel
 			}
 			else
 			{
-				GUI.DrawTexture(new Rect(52, 17, 33, 10), radarText);
+				GUI.DrawTexture(new Rect(52, lcdYpos, 33, 10), radarText);
 				GUI.DrawTexture(new Rect(lightXpos, lightYpos, 31, 18), lightImages[0]);
 				if (radalt >= 200 && radalt < 5000)
 				{
