@@ -54,7 +54,7 @@ public class RenviRaTests
 	private static string Line(List<(Texture image, Rect place)> drawn, int n)
 	{
 		var panel = Panel(drawn).Value;
-		var names = drawn.Where(item => item.place.y == panel.y + 15 + n * 25).Concat(drawn.Where(item => item.place.y == panel.y + 17 + n * 25).OrderBy(item => item.place.x)).Select(item => item.image.name);
+		var names = drawn.Where(item => item.place.y == panel.y + RenviRa.lightYpos + n * RenviRa.LineHeight).Concat(drawn.Where(item => item.place.y == panel.y + RenviRa.lcdYpos + n * RenviRa.LineHeight).OrderBy(item => item.place.x)).Select(item => item.image.name);
 		return string.Concat(names.Select(name => name == "blank" ? " " : name == "minus" ? "-" : name == "dot" ? "." : name.Length == 1 ? name : "[" + name + "]"));
 	}
 
