@@ -2,7 +2,6 @@
 // active vessel's values; PluginConfiguration keeps settings in a real file.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -70,10 +69,6 @@ namespace KSP.IO
 
 		public void load()
 		{
-			if (!File.Exists(path))
-			{
-				return;
-			}
 			foreach (var element in XElement.Load(path).Elements())
 			{
 				values[(string)element.Attribute("name")] = element.Name == "bool" ? (object)(bool)element : (int)element;

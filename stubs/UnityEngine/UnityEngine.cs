@@ -144,7 +144,7 @@ namespace UnityEngine
 				window.func(window.id);
 			}
 			windows.Clear();
-			current = default((int, Rect));
+			current = default;
 			Click = null;
 			Drag = null;
 		}
